@@ -1,0 +1,46 @@
+namespace BraroTor.Networking
+{
+    public class NetworkExplosion : NetworkObject
+    {
+        public NetworkExplosion()
+        {
+            ThatIsType = SyncThatIsType.Explosion;
+        }
+
+        public NetworkExplosion(int id) : base(id)
+        {
+        }
+
+        protected override BinaryBlob createBlob(int id)
+        {
+            var blob = base.createBlob(id);
+            blob.BlobWriter.Write((float)0); //6
+            blob.BlobWriter.Write((int)0); //10
+            return blob;
+        }
+
+        public float Duration
+        {
+            get
+            {
+                return m_blob.ReadFloat(14);
+            }
+            set
+            {
+                m_blob.WriteFloat(14, value);
+            }
+        }
+
+        public int Magnitude
+        {
+            get
+            {
+                return m_blob.ReadInt(18);
+            }
+            set
+            {
+                m_blob.WriteInt(18, value);
+            }
+        }
+    }
+}
