@@ -10,6 +10,7 @@ public class NetworkGameBroadcaster : MonoBehaviour {
     public float BroadcastInterval = 0.5f;
     public int BroadcastPort = 1101;
     public string ServerName = "This is a default game name.";
+    public string BroadcastAddress = "255.255.255.255";
 
     private void Start() {
         if(AppValues.GetValue("GameName") != string.Empty) {
@@ -22,7 +23,7 @@ public class NetworkGameBroadcaster : MonoBehaviour {
 
     private void broadcast() {
         SyncHello hello = new SyncHello(this.ServerName) {
-            ClientEndpoint = new IPEndPoint(IPAddress.Broadcast, BroadcastPort),
+            ClientEndpoint = new IPEndPoint(IPAddress.Parse(BroadcastAddress), BroadcastPort),
             ServerEndpoint = new IPEndPoint(Dns.GetHostAddresses(Dns.GetHostName())[0], 1100)
         };
         NetworkLoop.SchedulePacket(hello);

@@ -64,7 +64,7 @@ public class NetworkGameFinder {
     {
         while(m_searchConnection.HasPacketIncoming) {
             TransportPacket packet = m_searchConnection.ReceivePacket();
-            if(packet.TypeCode == TransportPacketTypeCode.SyncPacket) {
+            if(packet.TypeCode == TransportPacketType.Sync) {
                 SyncPacket syncPacket = new SyncPacket(packet.Payload);
                 if(syncPacket.SyncType == SyncPacketType.HelloSync) {
                     SyncHello hello = new SyncHello(packet.Payload);

@@ -163,7 +163,7 @@ public class NetworkGameObject : MonoBehaviour {
     /// to their own destroyed handlers.
     /// </summary>
     public static void OnUnkownDestroyed(NetworkObject nObject) {
-        if (nObject.ThatIsType == SyncThatIsType.DoesNotExist || nObject.ThatIsType == SyncThatIsType.None) {
+        if (nObject.ThatIsType == SyncThatIsType.DoesNotExist || nObject.ThatIsType == SyncThatIsType.Unknown) {
             Debug.Log("Destroying object of unkown type: " + nObject.ObjectId);
             NetworkGameObject ngobject = FindSpawnedObject<NetworkGameObject>(nObject.ObjectId);
             if (ngobject == null) {

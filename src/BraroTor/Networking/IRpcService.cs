@@ -1,4 +1,4 @@
-using BinaryBlob;
+using static BraroTor.Networking.BinaryBlob;
 
 namespace BraroTor.Networking
 {

@@ -4,7 +4,7 @@ namespace BraroTor.Networking
 {
     public class NetworkEntity : NetworkMovingObject
     {
-        public NetworkEntity() : base(SyncThatIsType.Entity)
+        public NetworkEntity() : base(SyncThatIsType.Player)
         {
             EntityColor = Color.green;
         }

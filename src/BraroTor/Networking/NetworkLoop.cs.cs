@@ -42,6 +42,8 @@ namespace BraroTor.Networking
 
             m_receiveLoop = new Loop(serverReceive);
             m_sendLoop = new Loop(serverSend);
+            m_receiveLoop.IterationInterval = m_interval;
+            m_sendLoop.IterationInterval = m_interval;
 
             m_receiveLoop.Start();
             m_sendLoop.Start();
@@ -58,6 +60,8 @@ namespace BraroTor.Networking
 
             m_receiveLoop = new Loop(clientReceive);
             m_sendLoop = new Loop(clientSend);
+            m_receiveLoop.IterationInterval = m_interval;
+            m_sendLoop.IterationInterval = m_interval;
 
             m_receiveLoop.Start();
             m_sendLoop.Start();
@@ -71,6 +75,7 @@ namespace BraroTor.Networking
             m_sendLoop.Stop();
             m_transportConnection.Close();
             m_transportConnection = null;
+            m_running = false;
         }
 
         public static bool IsRunning
@@ -270,7 +275,7 @@ namespace BraroTor.Networking
                         {                            
                             var res = new NetworkStringResourcePacket(packet.Payload);
                             
-                            if(res.ResourceType == ResourcePacketType.TableIndex)
+                            if(res.ResourceType == ResourcePacketType.Index)
                             {
                                 var tableIndex = new NetworkStringTableIndexPacket(packet.Payload);
                                 NetworkStringTable.UpdateTabeIndex(tableIndex.TableIndex);

@@ -37,7 +37,7 @@ namespace BraroTor.Networking
     public class SyncPlayer : SyncPacket
     {
         public SyncPlayer(Int32 id) :
-            base(SyncPacketType.Player)
+            base(SyncPacketType.PlayerSync)
         {
             Payload.BlobWriter.Write((Int32)(id));
         }

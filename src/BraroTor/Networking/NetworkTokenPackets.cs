@@ -7,7 +7,7 @@ namespace BraroTor.Networking
     public class SyncHello : SyncPacket
     {
         public SyncHello(string serverName) :
-            base(SyncPacketType.Hello)
+            base(SyncPacketType.HelloSync)
         {
             byte[] a = new byte[4];
             Payload.WriteBytes(1, a);
@@ -52,7 +52,7 @@ namespace BraroTor.Networking
     public class SyncJoin : SyncPacket
     {
         public SyncJoin(string name) :
-            base(SyncPacketType.Join)
+            base(SyncPacketType.JoinSync)
         {
             Payload.Strings.SetPosition(1);
             Payload.Strings.WriteString(name);
@@ -92,7 +92,7 @@ namespace BraroTor.Networking
     public class SyncServer : SyncPacket
     {
         public SyncServer() :
-            base(SyncPacketType.Server)
+            base(SyncPacketType.ServerSync)
         {
             Payload.BlobWriter.Write((short)0);
             Payload.BlobWriter.Write((Byte)0);
@@ -128,7 +128,7 @@ namespace BraroTor.Networking
     public class SyncClient : SyncPacket
     {
         public SyncClient() :
-            base(SyncPacketType.Client)
+            base(SyncPacketType.ClientSync)
         {
 
         }

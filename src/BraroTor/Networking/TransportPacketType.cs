@@ -1,5 +1,5 @@
 using System;
-using BinaryBlob;
+using static BraroTor.Networking.BinaryBlob;
 
 namespace BraroTor.Networking
 {
