@@ -155,8 +155,9 @@ namespace Host
             text(child("Chat", hud, 10, 100), "").AddComponent<Chat>();
             text(child("Scoreboard", hud, 600, 580), "").AddComponent<PlayerScore>();
 
-            new GameObject("SpawnPoint A", typeof(SpawnPoint)).transform.position = new Vector3(-60, 0);
-            new GameObject("SpawnPoint B", typeof(SpawnPoint)).transform.position = new Vector3(60, 0);
+            // One above the other: a ship at A, facing up as ships spawn, has a ship at B in its sights.
+            new GameObject("SpawnPoint A", typeof(SpawnPoint)).transform.position = new Vector3(0, -60);
+            new GameObject("SpawnPoint B", typeof(SpawnPoint)).transform.position = new Vector3(0, -30);
 
             var planet = new GameObject("Planet") { layer = PlanetLayer };
             planet.transform.position = new Vector3(0, 50);

@@ -29,6 +29,22 @@ namespace Game.Tests
             EngineHost.LoadScene(99);
         }
 
+        /// <summary>Loads the host's game scene with no address chosen: its starter hosts a server.</summary>
+        public static void Host()
+        {
+            global::Host.Layout.RegisterAll();
+            BraroTor.AppValues.SetValue("Host", "");
+            EngineHost.LoadScene(1);
+            Frames();
+        }
+
+        public static void StopHost()
+        {
+            NetworkLoop.Stop();
+            NetworkObject.IsServer = false;
+            Load();
+        }
+
         public static void Frames(int count = 1)
         {
             for (int i = 0; i < count; i++)

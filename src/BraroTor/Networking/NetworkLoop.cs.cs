@@ -39,6 +39,8 @@ namespace BraroTor.Networking
             NetworkObject.IsServer = true;
             m_transportConnection = transportConnection;
             UnitySyncObject.DebugLog("Server started");
+            m_indexWatch = new Watch();
+            m_indexWatch.Start();
 
             m_receiveLoop = new Loop(serverReceive);
             m_sendLoop = new Loop(serverSend);
@@ -49,9 +51,6 @@ namespace BraroTor.Networking
             m_sendLoop.Start();
 
             m_running = true;
-
-            m_indexWatch = new Watch();
-            m_indexWatch.Start();
         }
 
         public static void StartClient(TransportConnection transportConnection)
