@@ -260,7 +260,7 @@ namespace UnityEngine
                 LoadScene(PendingScene);
         }
 
-        /// <summary>Each active object with its position, rotation, scale and texts, indented under its parent.</summary>
+        /// <summary>Each active object with its position, rotation, scale, pivot, sprite and texts, indented under its parent.</summary>
         public static string Picture()
         {
             var sb = new StringBuilder();
@@ -279,6 +279,11 @@ namespace UnityEngine
                 sb.Append(string.Format(CultureInfo.InvariantCulture, " rot {0:0.#}", t.eulerAngles.z));
             if (t.localScale != Vector3.one)
                 sb.Append(string.Format(CultureInfo.InvariantCulture, " scale ({0:0.##}, {1:0.##})", t.localScale.x, t.localScale.y));
+            var pivot = ((RectTransform)t).pivot;
+            if (pivot != new Vector2(0.5f, 0.5f))
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " pivot ({0:0.##}, {1:0.##})", pivot.x, pivot.y));
+            foreach (var image in go.m_components.OfType<UI.Image>().Where(i => i.sprite != null))
+                sb.Append(" [").Append(image.sprite.name).Append(']');
             foreach (var text in go.m_components.OfType<UI.Text>())
                 sb.Append(" \"").Append(text.text.Replace("\n", " | ")).Append('"');
             sb.Append('\n');
