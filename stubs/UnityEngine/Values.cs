@@ -227,8 +227,6 @@ namespace UnityEngine
     {
         None,
         Escape,
-        Return,
-        Space,
         F1
     }
 
