@@ -16,6 +16,7 @@ public class MissileLauncher : WeaponController {
             MissileObject missile = MissileObject.SpawnMissile(MissilePrefab, transform.position,
                 ship.eulerAngles.z + 90f, MuzzleVelocity, ship.GetComponent<Rigidbody2D>().velocity);
             missile.NetworkProjectile.OwnerId = Entity.ObjectId;
+            missile.GetComponent<DamageSender>().Damage.SenderId = Entity.ObjectId;
             setCooldownByRof(RateOfFire);
         }
     }

@@ -63,7 +63,9 @@ namespace Game.Tests
             Assert.True(hull.IsDestroyed);
             Assert.Equal(1, m_victim.PlayerScoreBook.Deaths);
             Assert.Equal(kills + 1, killLines());
-            Assert.Contains("Victim</color></size> was killed by <size=14><color=", Chat.GetInstance().GetComponent<Text>().text);
+            Assert.Matches("Victim</color></size> was killed by <size=14><color=[^>]*>Attacker</color>", Chat.GetInstance().GetComponent<Text>().text);
+            Assert.Equal(1, m_attacker.PlayerScoreBook.Kills);
+            Assert.Equal(0, m_victim.PlayerScoreBook.Kills);
             Assert.Equal(0, m_victim.PlayerDamageBook.GetDamage(m_attacker));
 
             Assert.Equal(NetworkObjectState.Destroyed, ship.Entity.ObjectState);
@@ -119,6 +121,7 @@ namespace Game.Tests
             var missiles = UnityEngine.Object.FindObjectsOfType<MissileObject>();
             Assert.Equal(2, missiles.Length);
             Assert.All(missiles, m => Assert.Equal(m_attacker.PlayerId, m.NetworkProjectile.OwnerId));
+            Assert.All(missiles, m => Assert.Equal(m_attacker.PlayerId, m.GetComponent<DamageSender>().Damage.SenderId));
 
             m_attacker.Update(new NetworkInput());
             World.Frames(45);
