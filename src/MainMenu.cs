@@ -91,6 +91,7 @@ public class MainMenu : MonoBehaviour {
 
     AppValues.SetValue("PlayerName", playerName);
     AppValues.SetValue("GameName", gameName);
+    AppValues.SetValue("Host", "");
 
     Application.LoadLevel(1);
   }
@@ -167,8 +168,7 @@ public class MainMenu : MonoBehaviour {
       m_searchText.SetActive(false);
     }
 
-    // The panel is flipped, not set to value, so it can fall out of step with the finder.
-    m_serverPanel.SetActive(!m_serverPanel.activeSelf);
+    m_serverPanel.SetActive(value);
 
     if (m_serverPanel.activeSelf)
       m_hostPanel.SetActive(false);

@@ -62,32 +62,39 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MenuClicksChooseHostOrJoinAndLoadTheGameScene()
+        public void ServerPanelFollowsTheFinderAndHostAfterAJoinHosts()
         {
             Host.Layout.RegisterAll();
             try
             {
                 EngineHost.LoadScene(0);
                 World.Frames();
-                AppValues.SetValue("Host", "");
+                var menu = GameObject.Find("MainMenu");
+                var panel = GameObject.Find("ServerMenuPanel");
+                menu.SendMessage("ToggleServerPanel");
+                Assert.True(panel.activeSelf);
+                Assert.NotNull(GameObject.Find("SearchingForGamesText"));
+                menu.SendMessage("ToggleHostGamePanel");
+                Assert.False(panel.activeSelf);
+                Assert.Null(GameObject.Find("SearchingForGamesText"));
+
+                menu.SendMessage("OnJoinGameButtonClick");
+                World.Frames(2);
+                GameObject.Find("InGameMenu").SendMessage("OnMainMenuClick");
+                World.Frames(2);
                 GameObject.Find("MainMenu").SendMessage("OnGameNameChange", "Arena");
                 GameObject.Find("MainMenu").SendMessage("OnHostGameButtonClick");
-                World.Frames();
-                Assert.NotNull(GameObject.Find("Network"));
-                Assert.Equal("Arena", AppValues.GetValue("GameName"));
-                Assert.StartsWith("Drone", AppValues.GetValue("PlayerName"));
+                World.Frames(2);
+                Assert.True(NetworkObject.IsServer);
                 Assert.Equal("", AppValues.GetValue("Host"));
-
-                EngineHost.LoadScene(0);
-                World.Frames();
-                GameObject.Find("MainMenu").SendMessage("OnIpChange", "127.0.0.1");
-                GameObject.Find("MainMenu").SendMessage("OnJoinGameButtonClick");
-                World.Frames();
-                Assert.NotNull(GameObject.Find("Network"));
-                Assert.Equal("127.0.0.1", AppValues.GetValue("Host"));
+                Assert.Equal("Arena", AppValues.GetValue("GameName"));
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PlayerObject>());
             }
             finally
             {
+                if (NetworkLoop.IsRunning)
+                    NetworkLoop.Stop();
+                NetworkObject.IsServer = false;
                 AppValues.SetValue("Host", "");
                 World.Load();
             }
