@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using BraroTor;
 using BraroTor.Networking;
 using UnityEngine;
@@ -71,6 +72,28 @@ namespace Game.Tests
             Assert.Equal(NetworkObjectState.Destroyed, ship.Entity.ObjectState);
             World.Frames(2);
             Assert.True(ship == null);
+        }
+
+        [Fact]
+        public void KilledShipsComeBackTheHostsAtOnceAClientsOnItsNextInput()
+        {
+            var hostShip = PlayerSync.MyPlayer;
+            var host = hostShip.Player;
+            hostShip.GetComponent<Destructible>().ReceiveDamage(heat(100, m_attacker));
+            var victimShip = m_victim.UnityPlayerObject;
+            victimShip.GetComponent<Destructible>().ReceiveDamage(heat(100, m_attacker));
+            World.Frames(2);
+            Assert.True(hostShip == null);
+            Assert.NotNull(host.UnityPlayerObject);
+            Assert.Equal(NetworkObjectState.Exist, host.NPlayerObject.ObjectState);
+            Assert.True(victimShip == null);
+            Assert.False(m_victim.IsAlive);
+
+            var input = new Thread(() => m_victim.Update(new NetworkInput()));
+            input.Start();
+            Assert.True(World.RunUntil(() => m_victim.IsAlive));
+            input.Join();
+            Assert.True(m_victim.UnityPlayerObject != null);
         }
 
         [Fact]

@@ -156,45 +156,35 @@ namespace Game.Tests
             }
         }
 
-        class Recorder : IRpcService
-        {
-            public string Method;
-            public string Argument;
-            public int ThreadId;
-
-            public int GetUID()
-            {
-                return 777;
-            }
-
-            public void Invoke(string method, BinaryBlob.StringBlob parameters)
-            {
-                Method = method;
-                Argument = parameters[1];
-                ThreadId = Environment.CurrentManagedThreadId;
-            }
-        }
-
         [Fact]
-        public void RpcRunsTheServiceMethodOnTheMainThread()
+        public void ServerChatLineShowsInTheClientsChatOnTheMainThread()
         {
-            World.Load();
-            var recorder = new Recorder();
-            RpcControl.Register(recorder);
-            var packet = new RpcPacket { RpcUID = 777 };
-            packet.Payload.Strings.WriteString("Greet");
-            packet.Payload.Strings.WriteString("world");
+            Host.Layout.RegisterAll();
+            var server = new TransportConnection(new UdpTransportLayer(1100));
+            AppValues.SetValue("Host", "127.0.0.1");
+            try
+            {
+                EngineHost.LoadScene(1);
+                World.Frames();
+                var packet = new RpcPacket { RpcUID = ChatRpc.UID };
+                packet.Payload.Strings.WriteString("PrintSystem");
+                packet.Payload.Strings.WriteString("Comet joined");
+                packet.ClientEndpoint = receive(server, p => p.TypeCode == TransportPacketType.Sync).ClientEndpoint;
+                server.SendPacket(packet);
 
-            var network = new Thread(() => RpcControl.InvokeRpc(new RpcPacket(new BinaryBlob(packet.Payload.Buffer))));
-            network.Start();
-            network.Join();
-            Assert.Null(recorder.Method);
-
-            World.Frames();
-            RpcControl.UnRegister(recorder);
-            Assert.Equal("Greet", recorder.Method);
-            Assert.Equal("world", recorder.Argument);
-            Assert.Equal(Environment.CurrentManagedThreadId, recorder.ThreadId);
+                var chat = Chat.GetInstance().GetComponent<UnityEngine.UI.Text>();
+                // The client's loop takes the packet in meanwhile; the line waits for a frame.
+                Thread.Sleep(300);
+                Assert.DoesNotContain("Comet joined", chat.text);
+                Assert.True(World.RunUntil(() => chat.text.Contains("Comet joined")));
+            }
+            finally
+            {
+                NetworkLoop.Stop();
+                server.Close();
+                AppValues.SetValue("Host", "");
+                World.Load();
+            }
         }
     }
 }

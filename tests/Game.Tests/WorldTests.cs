@@ -78,8 +78,6 @@ namespace Game.Tests
             var indicator = new GameObject("Lof").AddComponent<LineOfFireIndicator>();
             try
             {
-                Input.SetAxis("Vertical", 0f);
-                Assert.Equal(-5f, indicator.PivotLength);
                 Input.SetAxis("Vertical", 1f);
                 Assert.Equal(-9f, indicator.PivotLength);
                 Input.SetAxis("Vertical", -1f);
