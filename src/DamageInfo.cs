@@ -8,6 +8,10 @@ public struct DamageInfo {
 
     public DType Type;
     public int Value;
+    /// <summary>
+    /// The PlayerId of the player who caused the damage; 0 for none.
+    /// </summary>
+    public int SenderId;
 
     public DamageInfo(DType type, int value) : this(type, value, 0) {
     }
@@ -17,11 +21,6 @@ public struct DamageInfo {
         Value = value;
         SenderId = senderId;
     }
-
-    /// <summary>
-    /// The PlayerId of the player who caused the damage; 0 for none.
-    /// </summary>
-    public int SenderId { get; set; }
 
     public Player Sender {
         get {

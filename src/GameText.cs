@@ -1,5 +1,5 @@
 /// <summary>
-/// Unity rich text of a text in a size and colour.
+/// Unity rich text of a text in a size and color.
 /// </summary>
 public class GameText {
     private string m_message;

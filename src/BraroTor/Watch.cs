@@ -8,7 +8,7 @@ namespace BraroTor
     /// </summary>
     public class Watch
     {
-        private readonly Stopwatch m_stopwatch = new Stopwatch();
+        private Stopwatch m_stopwatch = new Stopwatch();
 
         public void Start()
         {

@@ -7,7 +7,7 @@ namespace BraroTor.Networking
     /// </summary>
     public class DamageBook
     {
-        private readonly Dictionary<Player, int> m_damage = new Dictionary<Player, int>();
+        private Dictionary<Player, int> m_damage = new Dictionary<Player, int>();
 
         public void AddDamage(Player attacker, int damage)
         {

@@ -4,13 +4,13 @@ using UnityEngine;
 namespace BraroTor.Networking
 {
     /// <summary>
-    /// A player in the game: registered in a static list, with its colour, its score and the
+    /// A player in the game: registered in a static list, with its color, its score and the
     /// ship it currently flies.
     /// </summary>
     public abstract class Player
     {
-        private static readonly List<Player> m_players = new List<Player>();
-        private static readonly Color32[] m_colors =
+        private static List<Player> m_players = new List<Player>();
+        private static Color32[] m_colors =
         {
             new Color32(255, 64, 64, 255),
             new Color32(64, 160, 255, 255),
@@ -21,10 +21,11 @@ namespace BraroTor.Networking
         };
         private static int m_nextColor = 0;
 
-        private readonly string m_playerName;
-        private readonly Color32 m_playerColor;
-        private readonly NetworkScore m_networkScore;
-        private readonly DamageBook m_damageBook = new DamageBook();
+        private string m_playerName;
+        private Color32 m_playerColor;
+        private NetworkScore m_networkScore;
+        private DamageBook m_damageBook = new DamageBook();
+        private int m_playerId;
         protected PlayerObject m_unityPlayerObject;
 
         protected Player(string playerName)
@@ -51,7 +52,11 @@ namespace BraroTor.Networking
         /// <summary>
         /// The id of its current ship's network object.
         /// </summary>
-        public int PlayerId { get; set; }
+        public int PlayerId
+        {
+            get { return m_playerId; }
+            set { m_playerId = value; }
+        }
 
         public PlayerObject UnityPlayerObject
         {

@@ -11,7 +11,7 @@ namespace BraroTor.Networking
     {
         public static UnitySyncObject Singleton;
 
-        private readonly ConcurrentQueue<SyncObjectTask> m_tasks = new ConcurrentQueue<SyncObjectTask>();
+        private ConcurrentQueue<SyncObjectTask> m_tasks = new ConcurrentQueue<SyncObjectTask>();
 
         void Awake()
         {

@@ -10,16 +10,21 @@ namespace BraroTor.Threading
     /// </summary>
     public class Loop
     {
-        private readonly Action m_iteration;
-        private readonly ManualResetEvent m_stop = new ManualResetEvent(false);
+        private Action m_iteration;
+        private ManualResetEvent m_stop = new ManualResetEvent(false);
         private Thread m_thread;
+        private long m_iterationInterval;
 
         public Loop(Action iteration)
         {
             m_iteration = iteration;
         }
 
-        public long IterationInterval { get; set; }
+        public long IterationInterval
+        {
+            get { return m_iterationInterval; }
+            set { m_iterationInterval = value; }
+        }
 
         public void Start()
         {

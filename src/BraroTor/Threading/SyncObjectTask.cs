@@ -5,8 +5,8 @@ namespace BraroTor.Threading
     /// </summary>
     public class SyncObjectTask
     {
-        private readonly SyncObjectTaskAction m_action;
-        private readonly object[] m_parameters;
+        private SyncObjectTaskAction m_action;
+        private object[] m_parameters;
 
         public SyncObjectTask(SyncObjectTaskAction action, params object[] parameters)
         {

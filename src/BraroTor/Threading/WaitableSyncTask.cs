@@ -7,7 +7,7 @@ namespace BraroTor.Threading
     /// </summary>
     public class WaitableSyncTask : SyncObjectTask
     {
-        private readonly ManualResetEventSlim m_done = new ManualResetEventSlim(false);
+        private ManualResetEventSlim m_done = new ManualResetEventSlim(false);
 
         public WaitableSyncTask(SyncObjectTaskAction action, params object[] parameters) :
             base(action, parameters)
