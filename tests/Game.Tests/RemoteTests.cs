@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Net;
 using BraroTor;
 using BraroTor.Networking;
@@ -37,6 +36,33 @@ namespace Game.Tests
         void send(AxisCode axis)
         {
             m_client.SendPacket(new NetworkInput { Axis = new[] { new NetworkAxis((short)axis, 1f) } });
+        }
+
+        [Fact]
+        public void HostAcceptsAJoinAndSendsTheShipAndTheChatLine()
+        {
+            Assert.True(NetworkObject.IsServer);
+            string joined = m_pilot.PlayerName + " joined";
+            bool sawShip = false, sawChat = false;
+            Assert.True(World.RunUntil(() =>
+            {
+                while (m_client.HasPacketIncoming)
+                {
+                    var packet = m_client.ReceivePacket();
+                    if (packet.TypeCode == TransportPacketType.Object)
+                    {
+                        var nObject = new NetworkObject(packet.Payload);
+                        sawShip |= nObject.ObjectId == m_pilot.PlayerId && nObject.ThatIsType == SyncThatIsType.Player;
+                    }
+                    else if (packet.TypeCode == TransportPacketType.Rpc)
+                    {
+                        var rpc = new RpcPacket(packet.Payload);
+                        sawChat |= rpc.Method == "PrintSystem" && rpc.Payload.Strings[1].Contains(joined);
+                    }
+                }
+                return sawShip && sawChat;
+            }));
+            Assert.Contains(joined, Chat.GetInstance().GetComponent<Text>().text);
         }
 
         [Fact]
