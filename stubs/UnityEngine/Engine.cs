@@ -212,7 +212,7 @@ namespace UnityEngine
         {
             return SceneObjects.Where(o => o.activeInHierarchy)
                 .SelectMany(o => o.m_components.OfType<MonoBehaviour>())
-                .Where(mb => !mb.m_destroyed && mb.m_awoken && mb.enabled).ToList();
+                .Where(mb => !mb.m_destroyed && mb.m_awoken).ToList();
         }
 
         static void callAll(string message)

@@ -101,7 +101,7 @@ namespace UnityEngine
         static List<Collider2D> colliders(int layerMask)
         {
             return Object.FindObjectsOfType<Collider2D>()
-                .Where(c => c.enabled && ((LayerMask)layerMask).Contains(c.gameObject)).ToList();
+                .Where(c => ((LayerMask)layerMask).Contains(c.gameObject)).ToList();
         }
 
         static float segmentDistance(Vector2 p, Vector2 a, Vector2 b)
