@@ -129,7 +129,7 @@ public class PlayerObject : NetworkGameObject {
                     thisPlayer.PlayerScoreBook.Deaths++;
                 }
                 if (damagePlayer != null && thisPlayer != null) {
-                    damagePlayer.PlayerScoreBook.Kills++;
+                    if (damagePlayer != thisPlayer) damagePlayer.PlayerScoreBook.Kills++;
                     ChatRpc.PrintSystem(
                         GetPlayerMessage(Player.PlayerName) +
                         " was killed by " +

@@ -81,7 +81,12 @@ namespace Game.Tests
             var host = hostShip.Player;
             hostShip.GetComponent<Destructible>().ReceiveDamage(heat(100, m_attacker));
             var victimShip = m_victim.UnityPlayerObject;
-            victimShip.GetComponent<Destructible>().ReceiveDamage(heat(100, m_attacker));
+            int kills = killLines();
+            victimShip.GetComponent<Destructible>().ReceiveDamage(heat(100, m_victim));
+            Assert.Equal(kills + 1, killLines());
+            Assert.Matches("Victim</color></size> was killed by <size=14><color=[^>]*>Victim</color>", Chat.GetInstance().GetComponent<Text>().text);
+            Assert.Equal(0, m_victim.PlayerScoreBook.Kills);
+            Assert.Equal(1, m_victim.PlayerScoreBook.Deaths);
             World.Frames(2);
             Assert.True(hostShip == null);
             Assert.NotNull(host.UnityPlayerObject);
