@@ -87,6 +87,14 @@ namespace Game.Tests
                 Assert.Equal(ResourcePacketType.Content, content.ResourceType);
                 Assert.Equal(42, content.ResourceId);
                 Assert.Equal("Drone123", content.ResourceValue);
+
+                // An explosion crosses in the layout its blob is built with: duration at 6, magnitude at 10.
+                var boom = new NetworkExplosion { Duration = 2f, Magnitude = 3 };
+                NetworkObject.RemoveObject(boom);
+                var crossed = roundTrip(new TransportPacket(TransportPacketType.Object, boom.Blob.Buffer)).Payload;
+                Assert.Equal(14, crossed.Size);
+                Assert.Equal(2f, crossed.ReadFloat(6));
+                Assert.Equal(3, crossed.ReadInt(10));
             }
             finally
             {

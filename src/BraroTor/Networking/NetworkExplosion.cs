@@ -23,11 +23,11 @@ namespace BraroTor.Networking
         {
             get
             {
-                return m_blob.ReadFloat(14);
+                return m_blob.ReadFloat(6);
             }
             set
             {
-                m_blob.WriteFloat(14, value);
+                m_blob.WriteFloat(6, value);
             }
         }
 
@@ -35,11 +35,11 @@ namespace BraroTor.Networking
         {
             get
             {
-                return m_blob.ReadInt(18);
+                return m_blob.ReadInt(10);
             }
             set
             {
-                m_blob.WriteInt(18, value);
+                m_blob.WriteInt(10, value);
             }
         }
     }
