@@ -77,14 +77,13 @@ public class NetworkGameFinder {
                     }
                 }
             }
-            // FoundGames returns an array copy, so removing from the dictionary while looping here
-            // is allowed.
-            foreach(NetworkGame game in FoundGames) {
-                if (game.IsOld) { 
-                   m_foundGames.Remove(game.BroadcastEndpoint);
-                }
+        }
+        // FoundGames returns an array copy, so removing from the dictionary while looping here
+        // is allowed.
+        foreach(NetworkGame game in FoundGames) {
+            if (game.IsOld) { 
+               m_foundGames.Remove(game.BroadcastEndpoint);
             }
-
         }
     }
     #endregion
@@ -104,8 +103,7 @@ public class NetworkGameFinder {
             return false;
         }
         m_loop = new Loop(searchLoop);
-        // The loop runs searchLoop every 5000 ms, so stale games are pruned only inside that loop
-        // and only while packets keep arriving.
+        // The loop runs searchLoop every 5000 ms, so stale games are pruned on each of its runs.
         m_loop.IterationInterval = 5000;
         m_loop.Start();
         return true;

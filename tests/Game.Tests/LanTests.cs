@@ -17,19 +17,26 @@ namespace Game.Tests
             Host.Layout.RegisterAll();
             AppValues.SetValue("GameName", "Orbit");
             EngineHost.LoadScene(0);
-            var broadcaster = new GameObject("Server").AddComponent<NetworkGameBroadcaster>();
-            broadcaster.BroadcastAddress = "127.0.0.1";
+            var server = new GameObject("Server");
+            server.AddComponent<NetworkGameBroadcaster>().BroadcastAddress = "127.0.0.1";
             NetworkLoop.StartServer(new TransportConnection(new UdpTransportBroadcaster(0)));
             try
             {
                 var menu = GameObject.Find("MainMenu");
                 World.Frames();
                 menu.SendMessage("ToggleServerPanel");
-                Assert.True(World.RunUntil(() =>
+                System.Func<bool, bool> listed = shown => World.RunUntil(() =>
                 {
                     menu.SendMessage("UpdateServerList");
-                    return GameObject.Find("ServerList").GetComponentsInChildren<Text>().Any(t => t.text == "Orbit");
-                }, 10));
+                    return GameObject.Find("ServerList").GetComponentsInChildren<Text>().Any(t => t.text == "Orbit") == shown;
+                }, 20);
+                Assert.True(listed(true));
+
+                // A game that stops broadcasting leaves the list; broadcasting again brings it back.
+                UnityEngine.Object.Destroy(server.GetComponent<NetworkGameBroadcaster>());
+                Assert.True(listed(false));
+                server.AddComponent<NetworkGameBroadcaster>().BroadcastAddress = "127.0.0.1";
+                Assert.True(listed(true));
 
                 var entry = GameObject.Find("ServerText(Clone)").GetComponent<ServerGame>();
                 Assert.Equal(Dns.GetHostAddresses(Dns.GetHostName())[0].ToString(), entry.Game.GameAddress);
