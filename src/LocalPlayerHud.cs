@@ -13,10 +13,14 @@ public class LocalPlayerHud : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-    // Subscribed in Start and never unsubscribed.
+    // Subscribed in Start, unsubscribed in OnDestroy.
     PlayerSync.OnPlayerSyncEvent += OnPlayerSync;
     m_localUiElements = new List<RectTransform>();  
 	}
+
+  void OnDestroy() {
+    PlayerSync.OnPlayerSyncEvent -= OnPlayerSync;
+  }
 	
 	// Update is called once per frame
 	void Update () {

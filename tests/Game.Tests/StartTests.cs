@@ -36,6 +36,14 @@ namespace Game.Tests
                 Assert.Equal("", AppValues.GetValue("Host"));
                 Assert.Equal("Arena", AppValues.GetValue("GameName"));
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PlayerObject>());
+
+                // Back to the menu and hosting again gives the new ship the same HUD.
+                int indicators = UnityEngine.Object.FindObjectsOfType<LineOfFireIndicator>().Length;
+                GameObject.Find("InGameMenu").SendMessage("OnMainMenuClick");
+                World.Frames(2);
+                GameObject.Find("MainMenu").SendMessage("OnHostGameButtonClick");
+                World.Frames(2);
+                Assert.Equal(indicators, UnityEngine.Object.FindObjectsOfType<LineOfFireIndicator>().Length);
             }
             finally
             {
