@@ -1,6 +1,8 @@
 using UnityEngine;
 using BraroTor.Networking;
 using System.Net;
+using System.Net.Sockets;
+using System.Linq;
 using BraroTor;
 
 /// <summary>
@@ -24,7 +26,9 @@ public class NetworkGameBroadcaster : MonoBehaviour {
     private void broadcast() {
         SyncHello hello = new SyncHello(this.ServerName) {
             ClientEndpoint = new IPEndPoint(IPAddress.Parse(BroadcastAddress), BroadcastPort),
-            ServerEndpoint = new IPEndPoint(Dns.GetHostAddresses(Dns.GetHostName())[0], 1100)
+            // The first IPv4 address of this host that is not loopback, else its first IPv4 one.
+            ServerEndpoint = new IPEndPoint(Dns.GetHostAddresses(Dns.GetHostName())
+                .Where(a => a.AddressFamily == AddressFamily.InterNetwork).OrderBy(IPAddress.IsLoopback).First(), 1100)
         };
         NetworkLoop.SchedulePacket(hello);
     }

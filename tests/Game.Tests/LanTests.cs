@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using BraroTor;
 using BraroTor.Networking;
 using UnityEngine;
@@ -39,7 +40,8 @@ namespace Game.Tests
                 Assert.True(listed(true));
 
                 var entry = GameObject.Find("ServerText(Clone)").GetComponent<ServerGame>();
-                Assert.Equal(Dns.GetHostAddresses(Dns.GetHostName())[0].ToString(), entry.Game.GameAddress);
+                var own = Dns.GetHostAddresses(Dns.GetHostName()).Where(a => a.AddressFamily == AddressFamily.InterNetwork);
+                Assert.Equal(own.OrderBy(IPAddress.IsLoopback).First().ToString(), entry.Game.GameAddress);
                 entry.SendMessage("OnClick");
                 World.Frames();
                 Assert.NotNull(GameObject.Find("Network"));
