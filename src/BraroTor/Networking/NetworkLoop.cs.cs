@@ -97,13 +97,15 @@ namespace BraroTor.Networking
 
         public static void SchedulePacket(TransportPacket packet)
         {
-            m_scheduledPackets.Enqueue(packet);
+            lock (m_scheduledPackets)
+                m_scheduledPackets.Enqueue(packet);
         }
 
         private static void commonSend()
         {
-            while (m_scheduledPackets.Count > 0)
-                m_transportConnection.SendPacket(m_scheduledPackets.Dequeue());
+            lock (m_scheduledPackets)
+                while (m_scheduledPackets.Count > 0)
+                    m_transportConnection.SendPacket(m_scheduledPackets.Dequeue());
         }
 
         public static void serverIteration()
