@@ -32,15 +32,18 @@ namespace BraroTor.Networking
         public NetworkObject(int id)
         {
             m_blob = createBlob(id);
-            if (m_networkObjects.ContainsKey(id))
+            lock (m_networkObjects)
             {
-                m_blob = m_networkObjects[id].Blob;
-                m_networkObjects[id] = this;
-            }
-            else
-            {
-                m_networkObjects.Add(id, this);
-                m_lastUpdate.Start();
+                if (m_networkObjects.ContainsKey(id))
+                {
+                    m_blob = m_networkObjects[id].Blob;
+                    m_networkObjects[id] = this;
+                }
+                else
+                {
+                    m_networkObjects.Add(id, this);
+                    m_lastUpdate.Start();
+                }
             }
         }
 
@@ -174,7 +177,8 @@ namespace BraroTor.Networking
 
         public static void RemoveObject(NetworkObject nObject)
         {
-            m_networkObjects.Remove(nObject.ObjectId);
+            lock (m_networkObjects)
+                m_networkObjects.Remove(nObject.ObjectId);
         }
 
         public bool IsCreated
@@ -218,14 +222,16 @@ namespace BraroTor.Networking
         {
             get
             {                
-                return m_networkObjects.Values.ToList();
+                lock (m_networkObjects)
+                    return m_networkObjects.Values.ToList();
             }
         }
 
         public static NetworkObject GetNetworkObject(int id)
         {
-            if (m_networkObjects.ContainsKey(id))
-                return m_networkObjects[id];
+            lock (m_networkObjects)
+                if (m_networkObjects.ContainsKey(id))
+                    return m_networkObjects[id];
 
             return null;
         }
@@ -243,10 +249,13 @@ namespace BraroTor.Networking
 
         public static void UpdateState(int objectId, SyncThatIsType type)
         {
-            if (m_networkObjects.ContainsKey(objectId))
+            lock (m_networkObjects)
             {
-                m_networkObjects[objectId].updateLastUpdate();
-                m_networkObjects[objectId].ThatIsType = type;
+                if (m_networkObjects.ContainsKey(objectId))
+                {
+                    m_networkObjects[objectId].updateLastUpdate();
+                    m_networkObjects[objectId].ThatIsType = type;
+                }
             }
         }
 
@@ -294,25 +303,28 @@ namespace BraroTor.Networking
 
         public static void Update(NetworkObject nbobject)
         {
-            if (!m_networkObjects.ContainsKey(nbobject.ObjectId))
+            lock (m_networkObjects)
             {
-                if (nbobject.ObjectState != NetworkObjectState.Destroyed)
+                if (!m_networkObjects.ContainsKey(nbobject.ObjectId))
                 {
-                    nbobject.checkCreated();
-                    m_networkObjects.Add(nbobject.ObjectId, nbobject);
+                    if (nbobject.ObjectState != NetworkObjectState.Destroyed)
+                    {
+                        nbobject.checkCreated();
+                        m_networkObjects.Add(nbobject.ObjectId, nbobject);
+                    }
+                    else
+                    {
+                        nbobject.invokeDestroyed();
+                    }
                 }
                 else
                 {
-                    nbobject.invokeDestroyed();
+                    var obj = m_networkObjects[nbobject.ObjectId];
+                    obj.updateLastUpdate();
+                    obj.Blob = nbobject.Blob;
+                    
+                    obj.checkCreated();
                 }
-            }
-            else
-            {
-                var obj = m_networkObjects[nbobject.ObjectId];
-                obj.updateLastUpdate();
-                obj.Blob = nbobject.Blob;
-                
-                obj.checkCreated();
             }
         }
 
