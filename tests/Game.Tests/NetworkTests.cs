@@ -104,6 +104,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TcpPacketsArriveOneByOneRepliesReachTheSenderAndALostClientIsDropped()
+        {
+            var broadcaster = new TcpTransportBroadcaster(1100);
+            var server = new TransportConnection(broadcaster);
+            var clientLayer = new TcpConnectionLayer(new IPEndPoint(IPAddress.Loopback, 1100));
+            var client = new TransportConnection(clientLayer);
+            IPEndPoint dropped = null;
+            broadcaster.OnDropConnection += endpoint => dropped = endpoint;
+            try
+            {
+                client.SendPacket(new SyncJoin("Ada"));
+                client.SendPacket(new SyncJoin("Bob"));
+                var first = receive(server, p => true);
+                Assert.Equal("Ada", new SyncJoin(first.Payload).PlayerName);
+                Assert.Equal("Bob", new SyncJoin(receive(server, p => true).Payload).PlayerName);
+
+                server.SendPacket(new SyncJoin("Cy") { ClientEndpoint = first.ClientEndpoint });
+                Assert.Equal("Cy", new SyncJoin(receive(client, p => true).Payload).PlayerName);
+
+                clientLayer.Close();
+                Assert.True(SpinWait.SpinUntil(() =>
+                {
+                    server.SendPacket(new SyncPacket(SyncPacketType.Empty));
+                    return dropped != null;
+                }, 5000));
+                Assert.Equal(first.ClientEndpoint, dropped);
+            }
+            finally
+            {
+                broadcaster.Close();
+                clientLayer.Close();
+            }
+        }
+
+        [Fact]
         public void ClientAddsDiscoversAndDestroysObjects()
         {
             World.Load();

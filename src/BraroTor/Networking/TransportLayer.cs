@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -80,6 +81,10 @@ namespace BraroTor.Networking
                 } catch
                 {
                     m_connections.Remove(cLayer.Endpoint);
+                    if(OnDropConnection != null)
+                    {
+                        OnDropConnection(cLayer.Endpoint);
+                    }
                     i--;
                 }
             }
@@ -137,12 +142,18 @@ namespace BraroTor.Networking
         }
         public virtual byte[] Receive(ref IPEndPoint endpoint)
         {
+            endpoint = Endpoint;
             return Receive();
         }
         public virtual byte[] Receive()
         {
-            byte[] data = new byte[m_client.Available];
-            m_client.Receive(data);
+            // One packet a call, as a datagram gives it: the 8-byte header tells the payload size,
+            // and the rest of a packet split on the stream is waited for.
+            m_client.Blocking = true;
+            var reader = new BinaryReader(new NetworkStream(m_client));
+            byte[] header = reader.ReadBytes(8);
+            byte[] data = header.Concat(reader.ReadBytes(BitConverter.ToInt32(header, 4))).ToArray();
+            m_client.Blocking = false;
             return data;
         }
 
@@ -161,6 +172,10 @@ namespace BraroTor.Networking
                 {
                     IAsyncResult res = m_client.BeginConnect(m_endpoint, null, null);
                     res.AsyncWaitHandle.WaitOne();
+                }
+                else
+                {
+                    throw;
                 }
                 return 0;
             }
