@@ -243,8 +243,7 @@ public class PlayerObject : NetworkGameObject {
     }
 
     public string GetPlayerMessage(string msg) {
-        // Color components are floats from 0 to 1, so this hex formatting does not yield byte
-        // values.
+        // EntityColor is a Color32, so each component is a byte and X2 gives its two hex digits.
         var hex = string.Format("#{0:X2}{1:X2}{2:X2}", Entity.EntityColor.r, Entity.EntityColor.g, Entity.EntityColor.b);
         return new GameText(msg, 14, hex).Message ;
     }
