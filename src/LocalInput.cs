@@ -106,7 +106,7 @@ public class LocalInput : MonoBehaviour {
     if (NetworkLoop.IsRunning && !NetworkObject.IsServer) {
       NetworkLoop.SchedulePacket(new NetworkInput() {
         MousePosition = MousePostion,
-        Axis = GetAxisState()
+        Axis = m_lastAxis = GetAxisState()
       });
       m_lastPos = MousePostion;
     }

@@ -106,7 +106,9 @@ public class MainMenu : MonoBehaviour {
   }
 
   public void FindFirst(string playername) {    
-    // Throws when no game has been found.
+    // Does nothing when no game has been found.
+    if (m_gameFinder.FoundGames.Length == 0)
+      return;
     ServerAddress = m_gameFinder.FoundGames[0].GameAddress;
     // Uses the PlayerName property, not the argument.
     JoinGame(ServerAddress, PlayerName);

@@ -31,7 +31,7 @@ namespace BraroTor.Networking
 
                 while (true)
                 {
-                    if (m_blob.m_memoryStream.Position + 1 == m_blob.m_memoryStream.Length) break;
+                    if (m_blob.m_memoryStream.Position == m_blob.m_memoryStream.Length) break;
                     try
                     {
                         m_strings.Add(m_blob.BlobReader.ReadString());
@@ -264,7 +264,6 @@ namespace BraroTor.Networking
                 m_memoryStream.Position = pos;
                 m_memoryStream.Read(val, 0, count);
                 m_memoryStream.Position = o;
-                m_timeTick = tick();
             }
             return val;
         }

@@ -339,7 +339,7 @@ namespace BraroTor.Networking
 
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ ObjectId;
+            return ObjectId;
         }
     }
 }
