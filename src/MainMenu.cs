@@ -149,7 +149,7 @@ public class MainMenu : MonoBehaviour {
           serverText.rectTransform.anchoredPosition = new Vector2(xPos, yPos - i * 20);
 
           serverText.text = list[i].GameName;
-          serverTextObj.GetComponent<ServerGame>().Game = m_gameFinder.FoundGames[i];
+          serverTextObj.GetComponent<ServerGame>().Game = list[i];
         }        
       } else {
         Debug.Log("No games found");

@@ -70,10 +70,12 @@ public class NetworkGameFinder {
                     SyncHello hello = new SyncHello(packet.Payload);
                     // A repeated hello replaces the entry with a fresh NetworkGame, which resets
                     // its age.
-                    if(m_foundGames.ContainsKey(hello.ServerEndpoint)) {
-                        m_foundGames[hello.ServerEndpoint] = new NetworkGame(hello);
-                    } else {
-                        m_foundGames.Add(hello.ServerEndpoint, new NetworkGame(hello));
+                    lock(m_foundGames) {
+                        if(m_foundGames.ContainsKey(hello.ServerEndpoint)) {
+                            m_foundGames[hello.ServerEndpoint] = new NetworkGame(hello);
+                        } else {
+                            m_foundGames.Add(hello.ServerEndpoint, new NetworkGame(hello));
+                        }
                     }
                 }
             }
@@ -82,7 +84,9 @@ public class NetworkGameFinder {
         // is allowed.
         foreach(NetworkGame game in FoundGames) {
             if (game.IsOld) { 
-               m_foundGames.Remove(game.BroadcastEndpoint);
+               lock(m_foundGames) {
+                   m_foundGames.Remove(game.BroadcastEndpoint);
+               }
             }
         }
     }
@@ -121,7 +125,9 @@ public class NetworkGameFinder {
 
     public NetworkGame[] FoundGames {
         get {
-            return m_foundGames.Values.ToArray();
+            lock(m_foundGames) {
+                return m_foundGames.Values.ToArray();
+            }
         }
     }
 
