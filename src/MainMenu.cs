@@ -107,9 +107,10 @@ public class MainMenu : MonoBehaviour {
 
   public void FindFirst(string playername) {    
     // Does nothing when no game has been found.
-    if (m_gameFinder.FoundGames.Length == 0)
+    var games = m_gameFinder.FoundGames;
+    if (games.Length == 0)
       return;
-    ServerAddress = m_gameFinder.FoundGames[0].GameAddress;
+    ServerAddress = games[0].GameAddress;
     // Uses the PlayerName property, not the argument.
     JoinGame(ServerAddress, PlayerName);
   }
