@@ -23,7 +23,7 @@ public class GravityAttract : MonoBehaviour {
                 if(body != null) {
                     // Force is attractive along dist, hence the negation when it is applied. Zero
                     // distance divides by zero in Gravity.Force.
-                    Vector2 force = (float)Gravity.Force(body.mass,Mass,dist.magnitude, 1000000) * (Vector2)dist.normalized;
+                    Vector2 force = (float)Gravity.Force(body.mass,Mass,dist.magnitude, 1000000) * dist.normalized;
                     Debug.Log(gameObject.GetHashCode() + " Gravity of "+force+" applied to " + obj.collider.gameObject.GetHashCode());
                     if(force.magnitude > 0) {
                         Debug.DrawLine(body.transform.position + (Vector3)body.centerOfMass, body.transform.position - (Vector3)force);

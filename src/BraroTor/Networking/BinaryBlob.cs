@@ -174,7 +174,7 @@ namespace BraroTor.Networking
                 m_memoryStream.Position = pos;
                 var rgb = BlobReader.ReadBytes(3);
                 
-                color = new Color32(rgb[0], rgb[1], rgb[2], (byte)125);
+                color = new Color32(rgb[0], rgb[1], rgb[2], 125);
                 m_memoryStream.Position = o;
             }
             return color;

@@ -16,7 +16,7 @@ namespace BraroTor.Networking
         protected override BinaryBlob createBlob(int id)
         {
             var blob = base.createBlob(id);
-            blob.BlobWriter.Write((int)0); //26
+            blob.BlobWriter.Write(0); //26
             blob.BlobWriter.Write((byte)0); //30
             blob.BlobWriter.Write((byte)0); //31
             blob.BlobWriter.Write((byte)0); //32

@@ -15,7 +15,7 @@ namespace BraroTor.Networking
         {
             var blob = base.createBlob(id);
             blob.BlobWriter.Write((float)0); //6
-            blob.BlobWriter.Write((int)0); //10
+            blob.BlobWriter.Write(0); //10
             return blob;
         }
 

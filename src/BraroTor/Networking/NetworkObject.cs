@@ -58,7 +58,7 @@ namespace BraroTor.Networking
         protected virtual BinaryBlob createBlob(int id)
         {
             var blob = new BinaryBlob(0);
-            blob.BlobWriter.Write((int)id);
+            blob.BlobWriter.Write(id);
             blob.BlobWriter.Write((byte)0); // 4
             blob.BlobWriter.Write((byte)0); // 5
             return blob;

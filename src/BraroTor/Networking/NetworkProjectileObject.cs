@@ -45,7 +45,7 @@ namespace BraroTor.Networking
             BinaryBlob blob = base.createBlob(id);
 
             // OwnerId
-            blob.BlobWriter.Write((Int32)(0));
+            blob.BlobWriter.Write(0);
 
             // ProjectileType;
             blob.BlobWriter.Write((Byte)(ProjectileType.Slug));

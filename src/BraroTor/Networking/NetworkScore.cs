@@ -21,7 +21,7 @@ namespace BraroTor.Networking
             m_blob.BlobWriter.Write((Int16)(0));
 
             // Score
-            m_blob.BlobWriter.Write((Int32)(0));
+            m_blob.BlobWriter.Write(0);
 
             // PlayerName ID
             m_blob.BlobWriter.Write(new NetworkString(player.PlayerName).Id);

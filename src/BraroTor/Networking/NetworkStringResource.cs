@@ -94,7 +94,7 @@ namespace BraroTor.Networking
             get
             {
                 int count = Payload.Buffer.Length < 3 ? 0 :
-                    Math.Max(0, Math.Min((int)Payload.ReadShort(1), (Payload.Buffer.Length - 3) / 4));
+                    Math.Max(0, Math.Min(Payload.ReadShort(1), (Payload.Buffer.Length - 3) / 4));
                 int[] resourceIndex = new int[count];
                 for(int i = 0; i < resourceIndex.Length; i++)
                 {

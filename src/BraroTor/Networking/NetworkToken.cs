@@ -39,7 +39,7 @@ namespace BraroTor.Networking
         public SyncPlayer(Int32 id) :
             base(SyncPacketType.PlayerSync)
         {
-            Payload.BlobWriter.Write((Int32)(id));
+            Payload.BlobWriter.Write(id);
         }
 
         public SyncPlayer(BinaryBlob blob) :
@@ -90,7 +90,7 @@ namespace BraroTor.Networking
             get
             {
                 int count = Payload.Buffer.Length < 2 ? 0 :
-                    Math.Min((int)Payload.ReadByte(1), (Payload.Buffer.Length - 2) / 4);
+                    Math.Min(Payload.ReadByte(1), (Payload.Buffer.Length - 2) / 4);
                 Int32[] whatIs = new Int32[count];
                 for(int i = 0; i < whatIs.Length; i++)
                 {
@@ -140,7 +140,7 @@ namespace BraroTor.Networking
             get
             {
                 int count = Payload.Buffer.Length < 2 ? 0 :
-                    Math.Min((int)Payload.ReadByte(1), (Payload.Buffer.Length - 2) / 8);
+                    Math.Min(Payload.ReadByte(1), (Payload.Buffer.Length - 2) / 8);
                 KeyValuePair<Int32, SyncThatIsType>[] thatIs = 
                     new KeyValuePair<Int32, SyncThatIsType>[count];
                 for(int i = 0; i < thatIs.Length; i++)

@@ -33,7 +33,7 @@ namespace BraroTor.Networking
             int packetPayloadSize = packetStream.ReadInt32();
             long remaining = packetStream.BaseStream.Length - packetStream.BaseStream.Position;
             byte[] packetPayload = packetStream.ReadBytes(
-                (int)Math.Max(0L, Math.Min((long)packetPayloadSize, remaining)));
+                (int)Math.Max(0L, Math.Min(packetPayloadSize, remaining)));
 
 
             if(packetPayload.Length != packetPayloadSize)

@@ -48,7 +48,7 @@ namespace BraroTor.Networking
             get
             {
                 int count = Payload.Buffer.Length < 10 ? 0 :
-                    Math.Max(0, Math.Min((int)Payload.ReadShort(8), (Payload.Buffer.Length - 10) / 6));
+                    Math.Max(0, Math.Min(Payload.ReadShort(8), (Payload.Buffer.Length - 10) / 6));
                 NetworkAxis[] axes =
                        new NetworkAxis[count];
                 for(int i = 0; i < axes.Length; i++)
