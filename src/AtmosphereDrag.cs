@@ -50,7 +50,6 @@ public class AtmosphereDrag : MonoBehaviour {
         float distance = Mathf.Max((targetposition - gameObject.transform.position).magnitude,minRadius);
         // Drag falls linearly from InAtmosphereDrag plus OutAtmosphereDrag at minRadius. Example:
         // minRadius 0, max radius 10, distance 5, In 0.5, Out 0 gives 0.25.
-        float add = ((1-((distance - minRadius)/ (m_maxRadius - minRadius)))* InAtmosphereDrag) + OutAtmosphereDrag;
-        return add;
+        return ((1-((distance - minRadius)/ (m_maxRadius - minRadius)))* InAtmosphereDrag) + OutAtmosphereDrag;
     }
 }

@@ -17,7 +17,6 @@ public class Gravity {
     public static double Force(double mass1, double mass2, double distance, float multiplier = 1000000) {
         // Inverse square: doubling distance quarters the force. The multiplier, 1e6 by default,
         // scales the tiny real G to game units.
-        double force = G * (mass1 * mass2 / (distance * distance)) * multiplier;
-        return force;
+        return G * (mass1 * mass2 / (distance * distance)) * multiplier;
     }
 }

@@ -159,8 +159,7 @@ public class PlayerObject : NetworkGameObject {
 
     public Vector2 LerpPosition{
         get {
-            Vector2 pos = Vector3.Lerp(transform.position, Entity.Position, Time.deltaTime*5);
-            return pos;
+            return Vector3.Lerp(transform.position, Entity.Position, Time.deltaTime*5);
         }
     }
 

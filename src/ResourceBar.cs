@@ -12,8 +12,7 @@ public class ResourceBar : FollowUi {
   protected override void Start () {
     base.Start();
 
-    Image[] componentsInChildren = GetComponentsInChildren<Image>();
-    foreach (Image image in componentsInChildren) {
+    foreach (Image image in GetComponentsInChildren<Image>()) {
       if (image.gameObject.name == "Foreground") {        
         foreground = image;
       } else if (image.gameObject.name == "Background") {

@@ -25,7 +25,6 @@ namespace BraroTor.Networking
 
             public void SetPosition(long pos)
             {
-                long position = pos;
                 m_strings.Clear();
                 m_blob.m_memoryStream.Position = pos;
 
@@ -42,7 +41,7 @@ namespace BraroTor.Networking
                     }
                 }
 
-                m_blob.m_memoryStream.Position = position;
+                m_blob.m_memoryStream.Position = pos;
             }
 
             public string GetString(int index)

@@ -9,8 +9,7 @@ namespace BraroTor.Networking
         public SyncHello(string serverName) :
             base(SyncPacketType.HelloSync)
         {
-            byte[] a = new byte[4];
-            Payload.WriteBytes(1, a);
+            Payload.WriteBytes(1, new byte[4]);
 
             Payload.Strings.SetPosition(5);
             Payload.Strings.WriteString(serverName);

@@ -310,8 +310,7 @@ namespace BraroTor.Networking
         }
         public virtual byte[] Receive(ref IPEndPoint endpoint)
         {
-            byte[] data = m_client.Receive(ref endpoint);
-            return data;
+            return m_client.Receive(ref endpoint);
         }
         public virtual byte[] Receive()
         {
