@@ -36,11 +36,11 @@ public class LocalPlayerHud : MonoBehaviour {
 
     if (m_myPlayer != null) {
       // Each non-null sync adds another indicator; earlier ones stay in the list.
-      LineOfFireIndicator testIndicator = LineOfFireIndicator.SpawnLineOfFireIndicator(
+      LineOfFireIndicator indicator = LineOfFireIndicator.SpawnLineOfFireIndicator(
         player.gameObject
       );
 
-      m_localUiElements.Add((RectTransform)testIndicator.transform);
+      m_localUiElements.Add((RectTransform)indicator.transform);
     }
 
     Debug.Log (m_myPlayer);

@@ -330,11 +330,11 @@ namespace BraroTor.Networking
 
         public override bool Equals(object obj)
         {
-            var temp = obj as NetworkObject;
-            if (temp == null)
+            var other = obj as NetworkObject;
+            if (other == null)
                 return false;
 
-            return temp.ObjectId == ObjectId;
+            return other.ObjectId == ObjectId;
         }
 
         public override int GetHashCode()
