@@ -38,7 +38,7 @@ public class NetworkGameObject : MonoBehaviour {
     /// <typeparam name="T"></typeparam>
     /// <returns></returns>
     public T GetNetworkObject<T>() where T : NetworkObject {
-        return NObject as T; ;
+        return NObject as T;
     }
 
 
